@@ -1,0 +1,18 @@
+using Android.Runtime;
+using SQLite;
+
+namespace zalraLin.SqLiteEntities
+{
+    [Android.Runtime.Preserve(AllMembers = true)]
+    [Table("DeviceSpecs")]
+    public class DeviceSpec
+    {
+        [PrimaryKey, AutoIncrement]
+        public int Id { get; set; }
+
+        [Unique]
+        public string KeyName { get; set; }
+
+        public string KeyValue { get; set; }
+    }
+}
