@@ -18,7 +18,7 @@ namespace zalraLin.WebClients
     public static class SharedClient
     {
         private static HttpClient client = new HttpClient();
-        private static readonly string _baseUrl = "https://webapi.loyalty-service.example/";
+        private static readonly string _baseUrl = StaticUtilities.StaticWebApiUrl;
         private static readonly string _publicKey = "YOUR_PUBLIC_KEY";
 
         private static void SetDefaultHeaders()

@@ -1,0 +1,16 @@
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
+
+namespace zalraLin
+{
+    [Activity(Label = "Messages", Theme = "@style/Theme_Custom.Main", ScreenOrientation = ScreenOrientation.Portrait)]
+    public class MessagesActivity : Activity
+    {
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            SetContentView(Resource.Layout.MessagesLayout);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace zalraLin.Models
+{
+    public class CardClub
+    {
+        public string ClubName { get; set; }
+        public string Balance { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace zalraLin.Models
+{
+    public class EncryptedObject
+    {
+        public string RequestObject { get; set; }
+    }
+}

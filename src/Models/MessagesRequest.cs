@@ -1,0 +1,8 @@
+namespace zalraLin.Models
+{
+    public class MessagesRequest
+    {
+        public string CompanyXID { get; set; }
+        public string DeviceId { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace zalraLin.Models
+{
+    public class PromotionUsage
+    {
+        public string PromotionXID { get; set; }
+        public string DeviceId { get; set; }
+    }
+}
