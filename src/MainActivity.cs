@@ -352,7 +352,7 @@ namespace zalraLin
                 if (firstIndex < 80)
                 {
                     int lastIndex = 80 - storedCompanyAnnouncementText.Length;
-                    storedCompanyAnnouncementText = storedCompanyAnnouncementText.PadRight((80 - lastIndex), ' ');
+                    storedCompanyAnnouncementText = storedCompanyAnnouncementText.PadRight((80 - lastIndex / 2), ' ');
                     storedCompanyAnnouncementText = storedCompanyAnnouncementText.PadLeft(80, ' ');
                 }
 

@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using SQLite;
+using zalraLin.SqLiteEntities;
 using Xunit;
 
 namespace zalraLin.Tests
@@ -13,7 +18,6 @@ namespace zalraLin.Tests
         public string Run(string commands, params string[] settings)
         {
             var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
-            start.Environment["WEBAPI_URL"] = "http://127.0.0.1:9/";
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
             start.ArgumentList.Add("--data");
             start.ArgumentList.Add(Data);
@@ -29,7 +33,21 @@ namespace zalraLin.Tests
             }
         }
 
-        // The screen printed after the last command
-        public static string Last(string output) => output.Substring(output.LastIndexOf("\n> ") + 1);
+        public string Kept(string name) => File.ReadAllText(Path.Combine(Data, name));
+
+        public JsonNode WebApiData => JsonNode.Parse(Kept("webapi.json"));
+
+        public JsonNode SharedStorage => JsonNode.Parse(Kept("zalraLinSharedStorage.prefs.json"));
+
+        public Dictionary<string, string> DeviceSpecs
+        {
+            get
+            {
+                using (var db = new SQLiteConnection(Path.Combine(Data, "home", "Documents", "zalraLinSharedStorage")))
+                {
+                    return db.Table<DeviceSpec>().ToDictionary(s => s.KeyName, s => s.KeyValue);
+                }
+            }
+        }
     }
 }

@@ -18,6 +18,7 @@ namespace zalraLin.Tests
                 Assert.Contains(tile, screen);
             }
             Assert.Contains("#textview_mainscreen_wallet_hello_text \"Hello!\"", screen);
+            Assert.Contains("#textview_mainscreen_announcement_text \"                   Double points on every visit this weekend!                   \"", screen);
             Assert.Contains("#imageview_business_logo image=WhiteLogoIcon", screen);
             Assert.DoesNotContain("#left_drawer", screen);
         }

@@ -59,7 +59,7 @@ namespace StandIn
                 foreach (var action in _queue.GetConsumingEnumerable())
                 {
                     try { action(); }
-                    catch (Exception e) { Console.Error.WriteLine(e); Event("crash: " + e); }
+                    catch (Exception e) { Event("crash: " + e); }
                     finally { Interlocked.Decrement(ref _busy); }
                 }
             }) { IsBackground = true }.Start();
