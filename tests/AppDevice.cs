@@ -5,23 +5,25 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using SQLite;
-using zalraLin.SqLiteEntities;
 using Xunit;
+using zalraLin.SqLiteEntities;
 
 namespace zalraLin.Tests
 {
-    // Runs the app's start (stubs/Device) on a data folder of its own and gives back what it printed
+    // Runs the app's start (stubs/Device) on a data folder of its own, with its own web API stand-in
     public class AppDevice
     {
         public readonly string Data = Directory.CreateTempSubdirectory("zalraLin").FullName;
 
-        public string Run(string commands, params string[] settings)
+        // The screens printed: at the start, then after each command
+        public string[] Run(string commands, params string[] settings)
         {
-            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
-            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
-            start.ArgumentList.Add("--data");
-            start.ArgumentList.Add(Data);
-            foreach (var s in settings) start.ArgumentList.Add(s);
+            var start = new ProcessStartInfo("dotnet", new[] { Path.Combine(AppContext.BaseDirectory, "Device.dll"), "--data", Data }.Concat(settings))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            start.Environment.Remove("WEBAPI_URL");
             using (var device = Process.Start(start))
             {
                 device.StandardInput.Write(commands);
@@ -29,7 +31,7 @@ namespace zalraLin.Tests
                 string output = device.StandardOutput.ReadToEnd();
                 device.WaitForExit();
                 Assert.DoesNotContain("crash:", output);
-                return output;
+                return output.Split("\n> ");
             }
         }
 

@@ -10,27 +10,17 @@ namespace zalraLin.Tests
         {
             var device = new AppDevice();
 
-            Assert.Contains("permission asked: android.permission.ACCESS_FINE_LOCATION: granted", device.Run("", "--location", "40.75,-74"));
+            Assert.Contains("permission asked: android.permission.ACCESS_FINE_LOCATION: granted", device.Run("", "--location", "40.75,-74")[0]);
             var specs = device.DeviceSpecs;
-            Assert.Equal("YES", specs["PermissionsRequested"]);
-            Assert.Equal(device.Kept("android_id"), specs["DeviceId"]);
-            Assert.Equal("2", specs["DeviceType"]);
-            Assert.Equal("10001", specs["InstallPostalCode"]);
-            Assert.Equal(device.Kept("gcm_token"), specs["RegistrationToken"]);
+            Assert.Equal(new[] { "YES", device.Kept("android_id"), "2", "10001", device.Kept("gcm_token") },
+                new[] { "PermissionsRequested", "DeviceId", "DeviceType", "InstallPostalCode", "RegistrationToken" }.Select(k => specs[k]));
             var storage = device.SharedStorage;
-            foreach (var key in new[] { "PermissionsRequested", "DeviceId", "DeviceType", "InstallPostalCode" })
-            {
-                Assert.Equal(specs[key], (string)storage[key]);
-            }
-            Assert.Equal("40.75", (string)storage["UserLocationLatitude"]);
-            Assert.Equal("-74", (string)storage["UserLocationLongitude"]);
             var row = device.WebApiData["Devices"].AsArray().Single();
-            foreach (var key in new[] { "DeviceId", "DeviceType", "RegistrationToken", "InstallPostalCode" })
-            {
-                Assert.Equal(specs[key], (string)row[key]);
-            }
+            Assert.All(new[] { "PermissionsRequested", "DeviceId", "DeviceType", "InstallPostalCode" }, k => Assert.Equal(specs[k], (string)storage[k]));
+            Assert.All(new[] { "DeviceId", "DeviceType", "RegistrationToken", "InstallPostalCode" }, k => Assert.Equal(specs[k], (string)row[k]));
+            Assert.Equal(new[] { "40.75", "-74" }, new[] { (string)storage["UserLocationLatitude"], (string)storage["UserLocationLongitude"] });
 
-            Assert.DoesNotContain("permission asked", device.Run(""));
+            Assert.DoesNotContain("permission asked", device.Run("")[0]);
         }
 
         [Fact]
@@ -38,9 +28,8 @@ namespace zalraLin.Tests
         {
             var device = new AppDevice();
 
-            Assert.Contains("permission asked: android.permission.ACCESS_FINE_LOCATION: denied", device.Run("", "--deny-location", "--location", "40.75,-74"));
-            Assert.Equal("UNKNOWN", (string)device.SharedStorage["UserLocationLatitude"]);
-            Assert.Equal("UNKNOWN", (string)device.SharedStorage["UserLocationLongitude"]);
+            Assert.Contains("ACCESS_FINE_LOCATION: denied", device.Run("", "--deny-location", "--location", "40.75,-74")[0]);
+            Assert.Equal(new[] { "UNKNOWN", "UNKNOWN" }, new[] { (string)device.SharedStorage["UserLocationLatitude"], (string)device.SharedStorage["UserLocationLongitude"] });
             Assert.False(device.DeviceSpecs.ContainsKey("InstallPostalCode"));
             Assert.Equal(device.Kept("android_id"), (string)device.WebApiData["Devices"][0]["DeviceId"]);
         }

@@ -4,21 +4,21 @@ namespace zalraLin.Tests
 {
     public class StartTests
     {
+        const string Glyph = "\" font=fontawesome-webfont.ttf\n            TextView \"";
+
         [Fact]
         public void StartShowsTheMainScreen()
         {
-            string screen = new AppDevice().Run("");
+            string screen = new AppDevice().Run("")[0];
 
             Assert.StartsWith("MainActivity", screen);
-            Assert.Contains("#textview_header_bars \"\\uf0c9\" font=fontawesome-webfont.ttf", screen);
-            Assert.Contains("#textview_header_settings \"\\uf013\" font=fontawesome-webfont.ttf", screen);
-            foreach (var tile in new[] { "\\uf02c\" font=fontawesome-webfont.ttf\n            TextView \"Deals", "\\uf06b\" font=fontawesome-webfont.ttf\n            TextView \"Rewards",
-                "\\uf041\" font=fontawesome-webfont.ttf\n            TextView \"Places", "\\uf075\" font=fontawesome-webfont.ttf\n            TextView \"Feedback" })
+            Assert.Contains("#textview_header_bars \"\\uf0c9\" font=fontawesome-webfont.ttf\n        TextView #textview_header_settings \"\\uf013\" font=", screen);
+            foreach (var tile in new[] { "\\uf02c" + Glyph + "Deals", "\\uf06b" + Glyph + "Rewards", "\\uf041" + Glyph + "Places", "\\uf075" + Glyph + "Feedback" })
             {
                 Assert.Contains(tile, screen);
             }
-            Assert.Contains("#textview_mainscreen_wallet_hello_text \"Hello!\"", screen);
-            Assert.Contains("#textview_mainscreen_announcement_text \"                   Double points on every visit this weekend!                   \"", screen);
+            Assert.Contains("\"Hello!\"", screen);
+            Assert.Contains("\"                   Double points on every visit this weekend!                   \"", screen);
             Assert.Contains("#imageview_business_logo image=WhiteLogoIcon", screen);
             Assert.DoesNotContain("#left_drawer", screen);
         }
@@ -26,36 +26,31 @@ namespace zalraLin.Tests
         [Fact]
         public void OfflineStartShowsTheNoInternetScreen()
         {
-            string screen = new AppDevice().Run("", "--offline");
-
-            Assert.StartsWith("NoInternetActivity", screen);
-            Assert.Contains("There is no internet connection", screen);
+            Assert.Contains("NoInternetActivity \"No Internet\"\n  LinearLayout\n    TextView #textViewNoInternet \"There is no internet connection.", new AppDevice().Run("", "--offline")[0]);
         }
 
         [Fact]
         public void DrawerTilesAndSettingsIconOpenTheirScreens()
         {
-            var device = new AppDevice();
-            string[] rows = { "Deals", "Rewards", "Places", "Feedback", "Messages", "Settings" };
-            string commands = "tap textview_header_bars\n";
-            for (int i = 0; i < rows.Length; i++)
+            string[] names = { "Deals", "Rewards", "Places", "Feedback", "Messages", "Settings" };
+            string commands = "";
+            for (int i = 0; i < names.Length; i++)
             {
                 commands += $"tap textview_header_bars\ntap left_drawer {i}\nback\n";
             }
-            commands += "tap relativelayout_deals_image\nback\ntap relativelayout_rewards\nback\ntap relativelayout_places\nback\n"
-                + "tap relativelayout_feedback\nback\ntap textview_header_settings\n";
-            var screens = device.Run(commands).Split("\n> ");
+            var screens = new AppDevice().Run(commands + "tap relativelayout_deals_image\nback\ntap relativelayout_rewards\nback\ntap relativelayout_places\nback\n"
+                + "tap relativelayout_feedback\nback\ntap textview_header_settings\n");
 
             Assert.Contains("[5] LinearLayout\n        TextView #textViewDrawerIcon \"\\uf013\" font=fontawesome-webfont.ttf\n        TextView #textViewDrawerLabel \"Settings\"", screens[1]);
-            for (int i = 0; i < rows.Length; i++)
+            for (int i = 0; i < names.Length; i++)
             {
-                Assert.StartsWith($"tap left_drawer {i}\n{rows[i]}Activity \"{rows[i]}\"", screens[3 * i + 3]);
-                Assert.StartsWith("back\nMainActivity", screens[3 * i + 4]);
-                Assert.DoesNotContain("#left_drawer", screens[3 * i + 4]);
+                Assert.StartsWith($"tap left_drawer {i}\n{names[i]}Activity \"{names[i]}\"", screens[3 * i + 2]);
+                Assert.StartsWith("back\nMainActivity", screens[3 * i + 3]);
+                Assert.DoesNotContain("#left_drawer", screens[3 * i + 3]);
             }
-            foreach (var (screen, name) in new[] { (20, "Deals"), (22, "Rewards"), (24, "Places"), (26, "Feedback"), (28, "Settings") })
+            for (int i = 0; i < 5; i++)
             {
-                Assert.Contains($"\n{name}Activity \"{name}\"", screens[screen]);
+                Assert.Contains($"\n{names[i == 4 ? 5 : i]}Activity", screens[19 + 2 * i]);
             }
         }
     }

@@ -66,6 +66,21 @@ namespace zalraLin.AppCode
             return GoogleApiAvailability.Instance.IsGooglePlayServicesAvailable(context) == ConnectionResult.Success;
         }
 
+        // Miles between the user's stored position and a place, to one decimal; 99999999 when the position is UNKNOWN
+        public static double DistanceInMiles(string fromLatitude, string fromLongitude, double toLatitude, double toLongitude)
+        {
+            double latitude, longitude;
+            if (!double.TryParse(fromLatitude, out latitude) || !double.TryParse(fromLongitude, out longitude))
+            {
+                return 99999999;
+            }
+
+            double radians = Math.PI / 180;
+            double a = Math.Pow(Math.Sin((toLatitude - latitude) * radians / 2), 2)
+                + Math.Cos(latitude * radians) * Math.Cos(toLatitude * radians) * Math.Pow(Math.Sin((toLongitude - longitude) * radians / 2), 2);
+            return Math.Round(3958.8 * 2 * Math.Asin(Math.Sqrt(a)), 1);
+        }
+
         // AES (CBC, PKCS7) with the key and IV made from the passphrase, as the web API expects
         private static Aes CreateAes()
         {
