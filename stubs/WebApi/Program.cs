@@ -1,6 +1,6 @@
 // Stand-in of the company's loyalty web API: the routes that the app's SharedClient calls, each doing its work on one
 // JSON data file (--data FILE, copied from seed.json when missing, each change written back), and Images/{file}.
-// Run alone: dotnet run --project stubs/WebApi -- --urls http://127.0.0.1:5080 --data webapi.json
+// Run alone: dotnet run --project stubs/WebApi -- --urls http://127.0.0.1:5080 --data "$PWD/webapi.json"
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
