@@ -235,13 +235,15 @@ namespace StandIn
                     Post(() =>
                     {
                         var view = Find(_stack.LastOrDefault()?.Content, w[1]);
+                        var rows = view?.Rows.ToList();
+                        int position = w.Length > 2 && w[0] == "tap" ? int.Parse(w[2]) : -1;
                         if (view == null) Event("no view on screen: " + w[1]);
                         else if (w[0] == "type") ((TextView)view).Text = string.Join(" ", w.Skip(2));
-                        else if (w.Length == 2) view.PerformClick();
-                        else if (int.Parse(w[2]) >= view.Rows.Count()) Event($"no row {w[2]} in {w[1]}");
-                        else if (w.Length == 4) Find(view.Rows.ElementAt(int.Parse(w[2])), w[3])?.PerformClick();
-                        else if (view is ListView list) list.PerformItemClick(int.Parse(w[2]));
-                        else view.Rows.ElementAt(int.Parse(w[2])).PerformClick();
+                        else if (position < 0) view.PerformClick();
+                        else if (position >= rows.Count) Event($"no row {position} in {w[1]}");
+                        else if (w.Length == 4) Find(rows[position], w[3])?.PerformClick();
+                        else if (view is ListView list) list.PerformItemClick(position);
+                        else rows[position].PerformClick();
                     });
                     break;
                 case "back":
