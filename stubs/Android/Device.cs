@@ -179,8 +179,12 @@ namespace StandIn
             }
         }
 
-        static Dictionary<int, string> Names(string kind) =>
-            App.GetTypes().First(t => t.Name == "Resource").GetNestedType(kind).GetFields().ToDictionary(f => (int)f.GetValue(null), f => f.Name);
+        // The app's resource names by id, and the view types by element name, looked up once
+        static readonly ConcurrentDictionary<string, Dictionary<int, string>> _names = new ConcurrentDictionary<string, Dictionary<int, string>>();
+        static readonly ConcurrentDictionary<string, Type> _viewTypes = new ConcurrentDictionary<string, Type>();
+
+        static Dictionary<int, string> Names(string kind) => _names.GetOrAdd(kind, k =>
+            App.GetTypes().First(t => t.Name == "Resource").GetNestedType(k).GetFields().ToDictionary(f => (int)f.GetValue(null), f => f.Name));
 
         internal static string DrawableName(int? id) => id == null ? null : Names("Drawable")[id.Value];
 
@@ -191,7 +195,8 @@ namespace StandIn
         static View Build(XElement element, Context context, Dictionary<string, int> ids)
         {
             var name = element.Name.LocalName.Split('.').Last();
-            var view = (View)Activator.CreateInstance(typeof(View).Assembly.GetTypes().First(t => t.Name == name && typeof(View).IsAssignableFrom(t)), context);
+            var type = _viewTypes.GetOrAdd(name, n => typeof(View).Assembly.GetTypes().First(t => t.Name == n && typeof(View).IsAssignableFrom(t)));
+            var view = (View)Activator.CreateInstance(type, context);
             var id = (string)element.Attribute(_android + "id");
             if (id != null) view.Id = ids[id.Split('/').Last()];
             if (element.Attribute(_android + "text") != null) ((TextView)view).Text = (string)element.Attribute(_android + "text");
