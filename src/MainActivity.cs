@@ -95,6 +95,12 @@ namespace zalraLin
             }
             else
             {
+                // No layout was set if there was no connection when this activity was created
+                if (FindViewById(Resource.Id.main_drawer_layout) == null)
+                {
+                    SetContentView(Resource.Layout.MainLayout);
+                }
+
                 ContinueOnStartMethod();
 
                 // First time through...
@@ -157,12 +163,14 @@ namespace zalraLin
             _tvHeaderBars = FindViewById<TextView>(Resource.Id.textview_header_bars);
             _tvHeaderBars.Typeface = StaticUtilities.StaticFontAwesome;
             _tvHeaderBars.Text = StaticUtilities.StaticFontHamburger;
+            _tvHeaderBars.Click -= TvHeaderBars_Click;
             _tvHeaderBars.Click += TvHeaderBars_Click;
 
             // Set the Settings
             _tvHeaderSettings = FindViewById<TextView>(Resource.Id.textview_header_settings);
             _tvHeaderSettings.Typeface = StaticUtilities.StaticFontAwesome;
             _tvHeaderSettings.Text = StaticUtilities.StaticFontSettings;
+            _tvHeaderSettings.Click -= TvHeaderSettings_Click;
             _tvHeaderSettings.Click += TvHeaderSettings_Click;
 
             // Set the drawerLayout
@@ -185,6 +193,7 @@ namespace zalraLin
 
             // Set the action to perform when an item in the listview is touched
             _mLeftDrawer.SetSelector(Resource.Drawable.DrawerSelectionBackground);
+            _mLeftDrawer.ItemClick -= LeftDrawer_ItemClick;
             _mLeftDrawer.ItemClick += LeftDrawer_ItemClick;
 
             // Line this up
@@ -208,6 +217,7 @@ namespace zalraLin
             dealsText.Text = "Deals";
 
             _dealsRL.Clickable = true;
+            _dealsRL.Click -= DealsRL_Click;
             _dealsRL.Click += DealsRL_Click;
 
             // Set the rewards link
@@ -226,6 +236,7 @@ namespace zalraLin
 
             // Create rewards RelativeLayout
             _rewardsRL.Clickable = true;
+            _rewardsRL.Click -= RewardsRL_Click;
             _rewardsRL.Click += RewardsRL_Click;
 
             // Set the places link
@@ -243,6 +254,7 @@ namespace zalraLin
             placesText.Text = "Places";
 
             _placesRL.Clickable = true;
+            _placesRL.Click -= PlacesRL_Click;
             _placesRL.Click += PlacesRL_Click;
 
             // Set the feedback link
@@ -260,6 +272,7 @@ namespace zalraLin
             feedbackText.Text = "Feedback";
 
             _feedbackRL.Clickable = true;
+            _feedbackRL.Click -= FeedbackRL_Click;
             _feedbackRL.Click += FeedbackRL_Click;
 
             // Okay, so we have enough room on bigger screens to add the announcement text

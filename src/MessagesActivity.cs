@@ -99,7 +99,7 @@ namespace zalraLin
                 RunOnUiThread(() =>
                 {
                     _messages.RemoveAll(m => checkedMessages.Contains(m));
-                    _messagesAdapter.NotifyDataSetChanged();
+                    _messagesAdapter?.NotifyDataSetChanged();
                 });
             });
         }

@@ -26,7 +26,12 @@ namespace zalraLin.Tests
         [Fact]
         public void OfflineStartShowsTheNoInternetScreen()
         {
-            Assert.Contains("NoInternetActivity \"No Internet\"\n  LinearLayout\n    TextView #textViewNoInternet \"There is no internet connection.", new AppDevice().Run("", "--offline")[0]);
+            string[] screens = new AppDevice().Run("online\nback\n", "--offline");
+
+            Assert.Contains("NoInternetActivity \"No Internet\"\n  LinearLayout\n    TextView #textViewNoInternet \"There is no internet connection.", screens[0]);
+            // Back once the network has returned: the main screen, though it was created offline
+            Assert.StartsWith("back\nMainActivity", screens[2]);
+            Assert.Contains("#textview_header_bars \"\\uf0c9\"", screens[2]);
         }
 
         [Fact]

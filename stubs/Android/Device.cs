@@ -271,6 +271,9 @@ namespace StandIn
                         }
                     });
                     break;
+                case "online":
+                    Offline = false;
+                    break;
                 case "newtoken":
                     File.Delete(Path.Combine(_data, "gcm_token"));
                     Task.Run(() => Service<InstanceIDListenerService>().OnTokenRefresh());
