@@ -73,14 +73,14 @@ namespace zalraLin
             }
 
             // Check if we were restarted due to a push notification
-            int value = _sharedStorage.GetInt("NotificationMessageId", 0);
+            int notificationMessageId = _sharedStorage.GetInt("NotificationMessageId", 0);
 
-            if (value > 0)
+            if (notificationMessageId > 0)
             {
-                using (var mainScreenIntent = new Intent(this, typeof(MessagesActivity)))
+                using (var messagesActivity = new Intent(this, typeof(MessagesActivity)))
                 {
-                    mainScreenIntent.AddFlags(ActivityFlags.ClearTop);
-                    StartActivity(mainScreenIntent);
+                    messagesActivity.AddFlags(ActivityFlags.ClearTop);
+                    StartActivity(messagesActivity);
                 }
             }
         }
@@ -109,14 +109,12 @@ namespace zalraLin
                 {
                     // Now request required permissions if we don't already have them
                     // (because once we have them, we get this screen every time!)
-                    int counter = 0;
                     List<string> permissions = new List<string>();
                     if (StaticUtilities.LocationAccessPermissionGranted(ApplicationContext) == false)
                     {
-                        counter = counter + 1;
                         permissions.Add(Android.Manifest.Permission.AccessFineLocation);
                     }
-                    if (counter > 0)
+                    if (permissions.Count > 0)
                     {
                         ActivityCompat.RequestPermissions(this, permissions.ToArray(), 1);
                     }
@@ -137,8 +135,8 @@ namespace zalraLin
             }
 
             // Check if we need to get our "this company" record from the WebService
-            string tempString = _sharedStorage.GetString("CompanyAnnouncementText", "");
-            if (string.IsNullOrEmpty(tempString))
+            string storedCompanyAnnouncementText = _sharedStorage.GetString("CompanyAnnouncementText", "");
+            if (string.IsNullOrEmpty(storedCompanyAnnouncementText))
             {
                 var getCompanyTask = GetCompanyData();
                 getCompanyTask.ContinueWith(t =>
@@ -156,10 +154,10 @@ namespace zalraLin
                 UpdateAnnouncementText();
             }
 
-            int screenWidthInPixels = ApplicationContext.Resources.Configuration.ScreenWidthDp;
-            int screenHeightInPixels = ApplicationContext.Resources.Configuration.ScreenHeightDp;
+            int screenWidthDp = ApplicationContext.Resources.Configuration.ScreenWidthDp;
+            int screenHeightDp = ApplicationContext.Resources.Configuration.ScreenHeightDp;
 
-            // Set the HamburgerBurger
+            // Set the hamburger
             _tvHeaderBars = FindViewById<TextView>(Resource.Id.textview_header_bars);
             _tvHeaderBars.Typeface = StaticUtilities.StaticFontAwesome;
             _tvHeaderBars.Text = StaticUtilities.StaticFontHamburger;
@@ -200,7 +198,7 @@ namespace zalraLin
             _drawerLeftLayout.CloseDrawer(_mLeftDrawer);
 
             // Much more convenient just to set these as variables
-            int iconImageWidthHeightInPixels = (int)(screenWidthInPixels * 0.375 * _deviceDensityScale + 0.5);
+            int iconImageWidthHeightInPixels = (int)(screenWidthDp * 0.375 * _deviceDensityScale + 0.5);
 
             // Set the deals link
             _dealsRL = FindViewById<RelativeLayout>(Resource.Id.relativelayout_deals_image);
@@ -276,46 +274,46 @@ namespace zalraLin
             _feedbackRL.Click += FeedbackRL_Click;
 
             // Okay, so we have enough room on bigger screens to add the announcement text
-            float announcementTextSizeSp = 0.05f;
-            if (string.IsNullOrEmpty(tempString))
+            float announcementHeightFraction = 0.05f;
+            if (string.IsNullOrEmpty(storedCompanyAnnouncementText))
             {
-                announcementTextSizeSp = 0.035f;
+                announcementHeightFraction = 0.035f;
             }
 
             TextView tempTextView = (TextView)FindViewById(Resource.Id.textview_mainscreen_wallet_hello_text);
-            tempTextView.LayoutParameters.Height = (int)(screenHeightInPixels * 0.04f * _deviceDensityScale + 0.5f);
+            tempTextView.LayoutParameters.Height = (int)(screenHeightDp * 0.04f * _deviceDensityScale + 0.5f);
 
             // Change this so that we have smaller screens I can work with
-            if (screenHeightInPixels > 500)
+            if (screenHeightDp > 500)
             {
-                var linThresh = (screenHeightInPixels - 496d) * 0.4286 / 2d;
-                tempTextView.LayoutParameters.Height = (int)(screenHeightInPixels * 0.03f * _deviceDensityScale + linThresh + 0.5);
+                var linThresh = (screenHeightDp - 496d) * 0.4286 / 2d;
+                tempTextView.LayoutParameters.Height = (int)(screenHeightDp * 0.03f * _deviceDensityScale + linThresh + 0.5);
             }
 
             tempTextView = (TextView)FindViewById(Resource.Id.textview_mainscreen_announcement_text);
-            tempTextView.LayoutParameters.Height = (int)(screenHeightInPixels * announcementTextSizeSp * 1.5 * _deviceDensityScale + 0.5);
+            tempTextView.LayoutParameters.Height = (int)(screenHeightDp * announcementHeightFraction * 1.5 * _deviceDensityScale + 0.5);
 
             // Change this so that we have smaller screens I can work with
-            if (screenHeightInPixels > 500)
+            if (screenHeightDp > 500)
             {
-                var linThresh = (screenHeightInPixels - 496d) * 0.5714 / 2d;
-                tempTextView.LayoutParameters.Height = (int)(screenHeightInPixels * announcementTextSizeSp * 1.5 * _deviceDensityScale + linThresh + 0.5);
+                var linThresh = (screenHeightDp - 496d) * 0.5714 / 2d;
+                tempTextView.LayoutParameters.Height = (int)(screenHeightDp * announcementHeightFraction * 1.5 * _deviceDensityScale + linThresh + 0.5);
             }
 
             ImageView tempImageView = (ImageView)FindViewById(Resource.Id.imageview_business_logo);
-            tempImageView.LayoutParameters.Height = (int)(screenHeightInPixels * 0.225 * _deviceDensityScale + 0.5);
+            tempImageView.LayoutParameters.Height = (int)(screenHeightDp * 0.225 * _deviceDensityScale + 0.5);
 
             Picasso.With(tempImageView.Context).Load(Resource.Drawable.WhiteLogoIcon).Placeholder(Resource.Drawable.gummy_bear).Into(tempImageView);
 
             // Check if we were restarted due to a push notification
-            int value = _sharedStorage.GetInt("NotificationMessageId", 0);
+            int notificationMessageId = _sharedStorage.GetInt("NotificationMessageId", 0);
 
-            if (value > 0)
+            if (notificationMessageId > 0)
             {
-                using (var mainScreenIntent = new Intent(this, typeof(MessagesActivity)))
+                using (var messagesActivity = new Intent(this, typeof(MessagesActivity)))
                 {
-                    mainScreenIntent.AddFlags(ActivityFlags.ClearTop);
-                    StartActivity(mainScreenIntent);
+                    messagesActivity.AddFlags(ActivityFlags.ClearTop);
+                    StartActivity(messagesActivity);
                 }
 
             }
@@ -335,25 +333,25 @@ namespace zalraLin
                 DeviceSpecsRepository.CreateDeviceSpec(permissionsRequestedSpec);
             }
 
-            var firstTask = StoreStartupParamsSqLite();
-            firstTask.ContinueWith(delegate
+            var storeStartupParamsSqLiteTask = StoreStartupParamsSqLite();
+            storeStartupParamsSqLiteTask.ContinueWith(delegate
             {
-                firstTask.Dispose();
+                storeStartupParamsSqLiteTask.Dispose();
 
-                var storeStartupParamsSqLiteTask = UpdateSharedStorage();
-                storeStartupParamsSqLiteTask.GetAwaiter();
+                var updateSharedStorageTask = UpdateSharedStorage();
+                updateSharedStorageTask.GetAwaiter();
 
-                var thirdTask = StaticUtilities.UpdateTableDevices(ApplicationContext);
-                thirdTask.ContinueWith(delegate {
-                    thirdTask.Dispose();
+                var updateTableDevicesTask = StaticUtilities.UpdateTableDevices(ApplicationContext);
+                updateTableDevicesTask.ContinueWith(delegate {
+                    updateTableDevicesTask.Dispose();
                 });
             });
         }
 
         private void UpdateAnnouncementText()
         {
-            int screenHeightInPixels = ApplicationContext.Resources.Configuration.ScreenHeightDp;
-            float announcementTextSizeSp = 0.05f;
+            int screenHeightDp = ApplicationContext.Resources.Configuration.ScreenHeightDp;
+            float announcementHeightFraction = 0.05f;
 
             TextView tempTextView = (TextView)FindViewById(Resource.Id.textview_mainscreen_announcement_text);
             string storedCompanyAnnouncementText = _sharedStorage.GetString("CompanyAnnouncementText", "");
@@ -361,11 +359,10 @@ namespace zalraLin
             if (!string.IsNullOrEmpty(storedCompanyAnnouncementText))
             {
                 // If too short, "center" it with spaces
-                int firstIndex = storedCompanyAnnouncementText.Length;
-                if (firstIndex < 80)
+                if (storedCompanyAnnouncementText.Length < 80)
                 {
-                    int lastIndex = 80 - storedCompanyAnnouncementText.Length;
-                    storedCompanyAnnouncementText = storedCompanyAnnouncementText.PadRight((80 - lastIndex / 2), ' ');
+                    int missingLength = 80 - storedCompanyAnnouncementText.Length;
+                    storedCompanyAnnouncementText = storedCompanyAnnouncementText.PadRight((80 - missingLength / 2), ' ');
                     storedCompanyAnnouncementText = storedCompanyAnnouncementText.PadLeft(80, ' ');
                 }
 
@@ -373,16 +370,16 @@ namespace zalraLin
             }
             else
             {
-                announcementTextSizeSp = 0.035f;
+                announcementHeightFraction = 0.035f;
             }
 
-            tempTextView.LayoutParameters.Height = (int)(screenHeightInPixels * announcementTextSizeSp * 1.5 * _deviceDensityScale + 0.5);
+            tempTextView.LayoutParameters.Height = (int)(screenHeightDp * announcementHeightFraction * 1.5 * _deviceDensityScale + 0.5);
 
             // Change this so that we have smaller screens I can work with
-            if (screenHeightInPixels > 500)
+            if (screenHeightDp > 500)
             {
-                var linThresh = (screenHeightInPixels - 496d) * 0.5714 / 2d;
-                tempTextView.LayoutParameters.Height = (int)(screenHeightInPixels * announcementTextSizeSp * 1.5 * _deviceDensityScale + linThresh + 0.5);
+                var linThresh = (screenHeightDp - 496d) * 0.5714 / 2d;
+                tempTextView.LayoutParameters.Height = (int)(screenHeightDp * announcementHeightFraction * 1.5 * _deviceDensityScale + linThresh + 0.5);
             }
 
             tempTextView.Selected = true;
@@ -395,10 +392,10 @@ namespace zalraLin
 
         private void TvHeaderSettings_Click(object sender, EventArgs e)
         {
-            using (var mainScreenIntent = new Intent(this, typeof(SettingsActivity)))
+            using (var settingsActivity = new Intent(this, typeof(SettingsActivity)))
             {
-                mainScreenIntent.AddFlags(ActivityFlags.ClearTop);
-                StartActivity(mainScreenIntent);
+                settingsActivity.AddFlags(ActivityFlags.ClearTop);
+                StartActivity(settingsActivity);
             }
         }
 
@@ -598,47 +595,47 @@ namespace zalraLin
                 }
 
                 // Learn who we are - query local sql table first, we might have already been here
-                DeviceSpec myDeviceType = DeviceSpecsRepository.ReadDeviceSpecByKeyName("DeviceId");
-                if (myDeviceType == null)
+                DeviceSpec deviceSpec = DeviceSpecsRepository.ReadDeviceSpecByKeyName("DeviceId");
+                if (deviceSpec == null)
                 {
                     // Go get the ANDROID_ID
                     try
                     {
-                        myDeviceType = new DeviceSpec()
+                        deviceSpec = new DeviceSpec()
                         {
                             // Get the unique number assigned by Android to this specific device
                             KeyName = "DeviceId",
                             KeyValue = Settings.Secure.GetString(ContentResolver, Settings.Secure.AndroidId)
                         };
 
-                        DeviceSpecsRepository.CreateDeviceSpec(myDeviceType);
+                        DeviceSpecsRepository.CreateDeviceSpec(deviceSpec);
                     }
                     catch
                     {
                         // Fall back to the device serial number
-                        myDeviceType = new DeviceSpec()
+                        deviceSpec = new DeviceSpec()
                         {
                             KeyName = "DeviceId",
                             KeyValue = Android.OS.Build.Serial
                         };
 
-                        DeviceSpecsRepository.CreateDeviceSpec(myDeviceType);
+                        DeviceSpecsRepository.CreateDeviceSpec(deviceSpec);
                     }
                 }
 
-                myDeviceType = DeviceSpecsRepository.ReadDeviceSpecByKeyName("DeviceType");
-                if (myDeviceType == null)
+                deviceSpec = DeviceSpecsRepository.ReadDeviceSpecByKeyName("DeviceType");
+                if (deviceSpec == null)
                 {
                     try
                     {
-                        myDeviceType = new DeviceSpec()
+                        deviceSpec = new DeviceSpec()
                         {
                             // The device type is stored as a number
                             KeyName = "DeviceType",
                             KeyValue = "2"
                         };
 
-                        DeviceSpecsRepository.CreateDeviceSpec(myDeviceType);
+                        DeviceSpecsRepository.CreateDeviceSpec(deviceSpec);
                     }
                     catch
                     {
@@ -669,10 +666,10 @@ namespace zalraLin
                     _sharedStorage.Edit().PutString("UserLocationLongitude", position.Longitude.ToString()).Apply();
 
                     // Get the PostalCode (ZIP Code) for the devices install location
-                    DeviceSpec firstDeviceSpec = DeviceSpecsRepository.ReadDeviceSpecByKeyName("InstallPostalCode");
-                    if (firstDeviceSpec == null)
+                    DeviceSpec postalCodeSpec = DeviceSpecsRepository.ReadDeviceSpecByKeyName("InstallPostalCode");
+                    if (postalCodeSpec == null)
                     {
-                        firstDeviceSpec = new DeviceSpec
+                        postalCodeSpec = new DeviceSpec
                         {
                             KeyName = "InstallPostalCode"
                         };
@@ -685,8 +682,8 @@ namespace zalraLin
 
                             if (address != null)
                             {
-                                firstDeviceSpec.KeyValue = address.PostalCode;
-                                DeviceSpecsRepository.CreateDeviceSpec(firstDeviceSpec);
+                                postalCodeSpec.KeyValue = address.PostalCode;
+                                DeviceSpecsRepository.CreateDeviceSpec(postalCodeSpec);
                             }
                         }
                     }
