@@ -48,13 +48,13 @@ namespace zalraLin.Adapters
 			//Set horizontal spacing for the top and bottom portions of the root layout
 			//To do this, we must reset the width of the container for the middle section.
 			//First determine percentage of Width that the container should be.
-			double leftMargin = 0.625;
+			double middleWidthFraction = 0.625;
 			if (_screenWidthDp < 321)
 			{
-				leftMargin = 0.578125;
+				middleWidthFraction = 0.578125;
 			}
 
-			messagesViewHolder.LinearLayoutMiddle.LayoutParameters.Width = (int)((_screenWidthDp * leftMargin * _deviceDensityScale) + 0.5);
+			messagesViewHolder.LinearLayoutMiddle.LayoutParameters.Width = (int)((_screenWidthDp * middleWidthFraction * _deviceDensityScale) + 0.5);
 
 			messagesViewHolder.TitleData.Text = _messageViews[position].Title;
 			if (messagesViewHolder.TitleData.Text == "")
@@ -92,8 +92,7 @@ namespace zalraLin.Adapters
 			}
 
 			//Format the datetime value from local datetime value.
-			string datetime = _messageViews[position].ReceivedDateTime.ToString();
-			DateTime dateTime = DateTime.Parse(datetime);
+			DateTime dateTime = _messageViews[position].ReceivedDateTime;
 			messagesViewHolder.DateTimeData.Text = dateTime.ToString("MMM/dd");
 			//Add new line
 			messagesViewHolder.DateTimeData.Text += "\n";
@@ -118,8 +117,8 @@ namespace zalraLin.Adapters
 		private void CheckBoxData_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
 		{
 			//Update the _messageViews to reflect the checked value
-			CheckBox oDrugNameCheckBox = (CheckBox)sender;
-			_messageViews[Convert.ToInt32(oDrugNameCheckBox.Tag.ToString())].Checked = e.IsChecked;
+			CheckBox checkBox = (CheckBox)sender;
+			_messageViews[Convert.ToInt32(checkBox.Tag.ToString())].Checked = e.IsChecked;
 		}
 		void OnClick(int position)
 		{
