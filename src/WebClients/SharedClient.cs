@@ -269,9 +269,9 @@ namespace zalraLin.WebClients
 
             try
             {
-                string retDevice = JsonConvert.SerializeObject(deviceModel);
+                string json = JsonConvert.SerializeObject(deviceModel);
 
-                using (StringContent stringContent = new StringContent(retDevice, Encoding.UTF8, "application/json"))
+                using (StringContent stringContent = new StringContent(json, Encoding.UTF8, "application/json"))
                 {
                     var requestMessage = new HttpRequestMessage(HttpMethod.Post, _baseUrl + "MobileApp/UpdateTableDevices");
 
@@ -297,9 +297,9 @@ namespace zalraLin.WebClients
         {
             try
             {
-                string retString = JsonConvert.SerializeObject(emailModel);
+                string json = JsonConvert.SerializeObject(emailModel);
 
-                using (StringContent stringContent = new StringContent(retString, Encoding.UTF8, "application/json"))
+                using (StringContent stringContent = new StringContent(json, Encoding.UTF8, "application/json"))
                 {
                     var requestMessage = new HttpRequestMessage(HttpMethod.Post, _baseUrl + "MobileApp/InsertEmail");
 
@@ -320,9 +320,9 @@ namespace zalraLin.WebClients
         {
             try
             {
-                string retObj = JsonConvert.SerializeObject(deviceUserInfoModel);
+                string json = JsonConvert.SerializeObject(deviceUserInfoModel);
 
-                using (StringContent stringContent = new StringContent(retObj, Encoding.UTF8, "application/json"))
+                using (StringContent stringContent = new StringContent(json, Encoding.UTF8, "application/json"))
                 {
                     var requestMessage = new HttpRequestMessage(HttpMethod.Post, _baseUrl + "MobileApp/UpdateTableDevicesUserInfo");
 
@@ -345,9 +345,9 @@ namespace zalraLin.WebClients
 
             try
             {
-                string retMessages = JsonConvert.SerializeObject(requestModel);
+                string json = JsonConvert.SerializeObject(requestModel);
 
-                using (StringContent stringContent = new StringContent(retMessages, Encoding.UTF8, "application/json"))
+                using (StringContent stringContent = new StringContent(json, Encoding.UTF8, "application/json"))
                 {
                     var requestMessage = new HttpRequestMessage(HttpMethod.Post, _baseUrl + "MobileApp/SelectMessagesByCompanyXIDDeviceId");
 
